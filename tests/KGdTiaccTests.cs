@@ -27,8 +27,7 @@ namespace KGdTiaccBD.Tests
         [Fact]
         public void ProgramLogin_ReturnsTheServiceCodeDataAndError()
         {
-            using KGdTiacc client = new KGdTiacc();
-            client.Set_Appserver("localhost", server.Port);
+            using KGdTiacc client = Connect("");
             object data;
             string error;
 
