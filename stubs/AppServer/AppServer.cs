@@ -17,7 +17,7 @@ namespace AppServer
     {
         // Shared by all sessions, keyed by provider name.
         private static readonly Dictionary<string, object> Records = new Dictionary<string, object>();
-        private static readonly Dictionary<string, object> Params = new Dictionary<string, object>();
+        private static readonly Dictionary<string, object> CommandTexts = new Dictionary<string, object>();
 
         static void Main(string[] args)
         {
@@ -53,13 +53,14 @@ namespace AppServer
 
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object[] Params, ref object OwnerData)
         {
+            object records;
             lock (Records)
             {
-                if (!Records.ContainsKey(ProviderName))
+                if (!Records.TryGetValue(ProviderName, out records))
                     throw new FaultException("El proveedor " + ProviderName + " no tiene registros");
-                RecsOut = 1;
-                return Records[ProviderName];
             }
+            RecsOut = 1;
+            return records;
         }
 
         public object AS_DataRequest(string ProviderName, object[] Data) { return Data.Length; }
@@ -72,7 +73,7 @@ namespace AppServer
         public object AS_GetParams(string ProviderName, ref object OwnerData)
         {
             object value;
-            lock (Params) { Params.TryGetValue(ProviderName, out value); }
+            lock (CommandTexts) { CommandTexts.TryGetValue(ProviderName, out value); }
             return value;
         }
 
@@ -82,7 +83,7 @@ namespace AppServer
         {
             if (string.IsNullOrEmpty(CommandText))
                 throw new FaultException("Comando vacio para " + ProviderName);
-            lock (AppServer.Params) { AppServer.Params[ProviderName] = CommandText; }
+            lock (CommandTexts) { CommandTexts[ProviderName] = CommandText; }
         }
 
         public int Generic(object[] pDataIN, out object[] pDataOUT)
