@@ -77,12 +77,13 @@ namespace KGdTiaccBD
 
         /// <summary>
         /// The values are kept for InicializaServer. A new channel is created on every call, and it
-        /// replaces the one held in com.
+        /// replaces the one held in com, which is aborted.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null) ((IClientChannel)com).Abort();
             com = new ServiceWrapper<KGdTiaccBD.ServiceReference.IKGdTiaccWCF>(valueA, valueB).Channel;
         }
 
@@ -229,8 +230,8 @@ namespace KGdTiaccBD
 
         #region "Métodos Propios"
         /// <summary>
-        /// Returns the service's result code. A non-zero value is what makes InicializaServer abort
-        /// a reconnect.
+        /// Returns the service's result code, or -1 when the call times out. A non-zero value is what
+        /// makes InicializaServer abort a reconnect.
         /// </summary>
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
         {
@@ -254,7 +255,7 @@ namespace KGdTiaccBD
                 else
                     throw new System.Runtime.InteropServices.COMException(com_exc.Message);
             }
-            catch (System.TimeoutException exc) { p_data_out = 0; p_txtError = exc.Message; return 0; }
+            catch (System.TimeoutException exc) { p_data_out = 0; p_txtError = exc.Message; return -1; }
             catch (System.Exception exc) { throw new System.Runtime.InteropServices.COMException(exc.Message); }
         }
 

@@ -1,4 +1,6 @@
 using System;
+using System.Net;
+using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using Xunit;
 
@@ -38,6 +40,15 @@ namespace KGdTiaccBD.Tests
             Assert.Equal(1, client.ProgramLogin(new object[] { "ana", "" }, out data, out error));
             Assert.Empty((object[])data);
             Assert.Equal("Usuario o clave vacios", error);
+
+            // A server that takes the connection and never answers: the login times out after a
+            // minute and is not reported as accepted.
+            TcpListener silent = new TcpListener(IPAddress.Loopback, 0);
+            silent.Start();
+            using KGdTiacc timedOut = new KGdTiacc();
+            timedOut.Set_Appserver("localhost", ((IPEndPoint)silent.LocalEndpoint).Port.ToString());
+            Assert.NotEqual(0, timedOut.ProgramLogin(new object[] { "ana", "secreto" }, out data, out error));
+            silent.Stop();
         }
 
         [Fact]
