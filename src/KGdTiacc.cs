@@ -55,8 +55,8 @@ namespace KGdTiaccBD
 
         #region "Métodos de Conexion IAppServer"
 
-        private string g_valueA = null;
-        private string g_valueB = null;
+        private string g_host = null;
+        private string g_port = null;
 
         private object g_data_in = null;
         private object g_data_out = null;
@@ -69,7 +69,7 @@ namespace KGdTiaccBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             int lRetorno = ProgramLogin(g_data_in, out g_data_out, out g_Txterror);
             if (lRetorno != 0)
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
@@ -81,8 +81,8 @@ namespace KGdTiaccBD
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = valueA;
+            g_port = valueB;
             if (com != null) ((IClientChannel)com).Abort();
             com = new ServiceWrapper<KGdTiaccBD.ServiceReference.IKGdTiaccWCF>(valueA, valueB).Channel;
         }
