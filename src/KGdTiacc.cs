@@ -95,7 +95,7 @@ namespace KGdTiaccBD
                 objArray = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 // A null result becomes DBNull, so the COM caller gets a Null variant rather than
                 // Empty.
-                return (objArray != null ? objArray : (object)System.DBNull.Value);
+                return (objArray != null ? objArray : System.DBNull.Value);
             }
             catch (System.ServiceModel.FaultException exc) { throw new System.Runtime.InteropServices.COMException(exc.Message); }
             catch (System.ServiceModel.CommunicationException)
@@ -104,7 +104,7 @@ namespace KGdTiaccBD
                 // retry is not caught by the handlers below, so it reaches the caller unconverted.
                 InicializaServer();
                 objArray = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return (objArray != null ? objArray : (object)System.DBNull.Value);
+                return (objArray != null ? objArray : System.DBNull.Value);
             }
             catch (System.TimeoutException tout) { throw new System.Runtime.InteropServices.COMException(tout.GetType().FullName + "  " + Message); }
             catch (System.Exception exc) { throw new System.Runtime.InteropServices.COMException(exc.GetType().FullName + exc.Message); }
@@ -343,8 +343,7 @@ namespace KGdTiaccBD
             try
             {
                 object[] lArrDataIN = (object[])pDataIN;
-                Int32 lnRetVal = this.com.GenerarRMT(lArrDataIN);
-                return lnRetVal;
+                return this.com.GenerarRMT(lArrDataIN);
             }
             catch (System.ServiceModel.FaultException exc) { throw new System.Runtime.InteropServices.COMException(exc.Message); }
             catch (System.ServiceModel.CommunicationException com_exc) 
@@ -413,7 +412,7 @@ namespace KGdTiaccBD
                 }
                 else
                 {
-                    ((ICommunicationObject)(IClientChannel)com).Close();
+                    ((IClientChannel)com).Close();
                 }
             }
         }
