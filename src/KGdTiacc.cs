@@ -119,7 +119,7 @@ namespace KGdTiaccBD
             if (CommandText == null) { CommandText = ""; }
             if (Params is System.DBNull) { Params = ""; }
 
-            if ((Params is object[]) && !(Params is System.DBNull))
+            if (Params is object[])
                 paramsArray = (object[])Params;
             else
             {
@@ -249,11 +249,7 @@ namespace KGdTiaccBD
             catch (System.ServiceModel.FaultException exc) { throw new System.Runtime.InteropServices.COMException(exc.Message); }
             catch (System.ServiceModel.CommunicationException com_exc) 
             {
-                // Both branches raise the same COMException, whatever state the channel is in.
-                if (((System.ServiceModel.IClientChannel)com).State != System.ServiceModel.CommunicationState.Opened)
-                    throw new System.Runtime.InteropServices.COMException(com_exc.Message);
-                else
-                    throw new System.Runtime.InteropServices.COMException(com_exc.Message);
+                throw new System.Runtime.InteropServices.COMException(com_exc.Message);
             }
             catch (System.TimeoutException exc) { p_data_out = 0; p_txtError = exc.Message; return -1; }
             catch (System.Exception exc) { throw new System.Runtime.InteropServices.COMException(exc.Message); }
